@@ -1,0 +1,26 @@
+using System;
+
+using Interop.AM10ActionPluginTemplate;
+
+namespace AutoMate.Plugins.Runtime
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public class AmSilentException : Exception
+  {
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public AmSilentException(int result)
+      : this((StepResult)result)
+    {
+    }
+
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public AmSilentException(StepResult result)
+      : base()
+    {
+      Result = result;
+    }
+
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public StepResult Result { get; private set; }
+  }
+}

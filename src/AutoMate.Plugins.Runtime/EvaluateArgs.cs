@@ -1,0 +1,7 @@
+namespace AutoMate.Plugins.Runtime
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public class EvaluateArgs : RuntimeEventArgs
+  {
+  }
+}

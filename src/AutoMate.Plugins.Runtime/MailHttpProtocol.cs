@@ -1,0 +1,9 @@
+namespace AutoMate.Plugins.Runtime
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public enum MailHttpProtocol
+  {
+    Https = 0,
+    Http = 1
+  }
+}

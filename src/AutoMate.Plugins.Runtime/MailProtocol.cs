@@ -1,0 +1,10 @@
+namespace AutoMate.Plugins.Runtime
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public enum MailProtocol
+  {
+    Smtp = 0,
+    Webdav = 1,
+    EWS = 2
+  }
+}
