@@ -7,13 +7,11 @@ namespace AutoMate.Plugins.Runtime
   [System.Runtime.InteropServices.ComVisible(false)]
   public class AmSilentException : Exception
   {
-    [System.Runtime.InteropServices.ComVisible(false)]
     public AmSilentException(int result)
       : this((StepResult)result)
     {
     }
 
-    [System.Runtime.InteropServices.ComVisible(false)]
     public AmSilentException(StepResult result)
       : base()
     {

@@ -6,7 +6,6 @@ namespace AutoMate.Plugins
   [System.Runtime.InteropServices.ComVisible(false)]
   public sealed class ExternalRuntimeReferenceAttribute : Attribute
   {
-    [System.Runtime.InteropServices.ComVisible(false)]
     public ExternalRuntimeReferenceAttribute() { ActivityRuntime = null; }
     [System.Runtime.InteropServices.ComVisible(false)]
     public Type ActivityRuntime { get; set; }

@@ -1,0 +1,7 @@
+namespace AutoMate.Plugins
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public interface IContext
+  {
+  }
+}

@@ -1,0 +1,8 @@
+namespace AutoMate.Plugins
+{
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public interface IRuntimeContext : IContext
+  {
+    string Evaluate(string expression);
+  }
+}

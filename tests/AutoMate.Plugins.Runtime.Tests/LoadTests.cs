@@ -1,0 +1,30 @@
+using System.Linq;
+using AutoMate.Plugins.Runtime;
+using Interop.AM10ActionPluginTemplate;
+using Xunit;
+
+namespace AutoMate.Plugins.Runtime.Tests
+{
+  public class LoadTests
+  {
+    [Fact]
+    public void InitializeFindsTheRuntimesAndExecuteRunsTheStep()
+    {
+      TestPlugin plugin = new TestPlugin();
+      plugin.Initialize("AMTEST");
+      string name = null, bound = null;
+      plugin.Step = (rt, args) => { name = args.Parameters.GetString("name"); bound = args.Binder.GetString("NAME"); };
+
+      int code;
+      string text;
+      StepResult result = plugin.Execute("<AMTEST ACTIVITY=\"Do\" NAME=\"World\" />", out code, out text);
+
+      Assert.Equal(StepResult.kNormalStep, result);
+      Assert.Equal("World", name);
+      Assert.Equal("World", bound);
+      ActionRuntime test = plugin.mRuntimes.Values.OfType<TestActionRuntime>().Single();
+      Assert.IsType<GenericActionRuntime>(plugin.mRuntimes.Values.Single(r => r.Info is SoloAction));
+      Assert.Equal(new[] { typeof(DoRuntime), typeof(AdminRuntime), typeof(SoloRuntime) }, test.ActivityRuntimes.Select(r => r.GetType()));
+    }
+  }
+}
