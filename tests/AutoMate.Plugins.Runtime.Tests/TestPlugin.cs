@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using AutoMate.Plugins.Runtime;
+using Interop.AM10ActionPluginTemplate;
 
 namespace AutoMate.Plugins.Runtime.Tests
 {
@@ -18,6 +20,10 @@ namespace AutoMate.Plugins.Runtime.Tests
   [ActionMetadata(Name = "AMTEST", TitleResource = "TestTitle", ResourceType = typeof(TestTitles))]
   public class TestAction : ActionInfo
   {
+    public TestAction()
+    {
+      CryptPassphrase = "secret";
+    }
   }
 
   [Activity(Action = typeof(TestAction), Name = "do")]
@@ -29,6 +35,18 @@ namespace AutoMate.Plugins.Runtime.Tests
   [Activity(Action = typeof(TestAction), Name = "admin")]
   [ActivityMetadata(TitleResource = "Admin", Traits = ActivityTraits.Elevated)]
   public class AdminActivity : ActivityInfo
+  {
+  }
+
+  [Activity(Action = typeof(TestAction), Name = "if")]
+  [ActivityMetadata(TitleResource = "If")]
+  public class IfActivity : ActivityInfo
+  {
+  }
+
+  [Activity(Action = typeof(TestAction), Name = "each")]
+  [ActivityMetadata(TitleResource = "Each")]
+  public class EachActivity : ActivityInfo
   {
   }
 
@@ -66,5 +84,77 @@ namespace AutoMate.Plugins.Runtime.Tests
   [ActivityRuntime(Executes = typeof(SoloActivity))]
   public class SoloRuntime : DoRuntime
   {
+  }
+
+  [ActivityRuntime(Executes = typeof(IfActivity))]
+  public class IfRuntime : ConditionalActivityRuntime
+  {
+    protected override bool Evaluate(EvaluateArgs args)
+    {
+      return EvaluateIfExpression(args.Binder.GetString("EXPRESSION"));
+    }
+  }
+
+  // Logs each item of ITEMS, one a step; the item "stop" breaks the loop.
+  [ActivityRuntime(Executes = typeof(EachActivity))]
+  public class EachRuntime : LoopingActivityRuntime
+  {
+    protected override void Reset(LoopArgs args)
+    {
+      args.LoopParameter = new Queue<string>(args.Binder.GetString("ITEMS").Split(','));
+    }
+
+    protected override bool MoveNext(LoopState state)
+    {
+      return ((Queue<string>)state.LoopParameter).Count > 0;
+    }
+
+    protected override void ExecuteIteration(LoopState state)
+    {
+      string item = ((Queue<string>)state.LoopParameter).Dequeue();
+      Log(item);
+      if (item == "stop") Break();
+    }
+
+    protected override void CleanUp(LoopState state)
+    {
+      Log("cleaned up");
+    }
+  }
+
+  public class Session : IDisposable
+  {
+    public bool Disposed;
+
+    public void Dispose()
+    {
+      Disposed = true;
+    }
+  }
+
+  // Each test gets a new plug-in, initialized with a task engine as its callback.
+  public abstract class PluginTest
+  {
+    protected readonly TestPlugin Plugin = new TestPlugin();
+    protected readonly TaskEngine Engine = new TaskEngine();
+    protected int Code;
+    protected string Text;
+
+    protected PluginTest()
+    {
+      Plugin.pCallback = Engine;
+      Plugin.Initialize("AMTEST");
+    }
+
+    protected StepResult Run(string tagline)
+    {
+      return Plugin.Execute(tagline, out Code, out Text);
+    }
+
+    protected StepResult Do(Action<ActivityRuntime, ExecuteArgs> step, string parameters = "")
+    {
+      Plugin.Step = step;
+      return Run("<AMTEST ACTIVITY=\"do\" " + parameters + "/>");
+    }
   }
 }
