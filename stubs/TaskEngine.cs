@@ -106,11 +106,7 @@ namespace AutoMate
 
     public int CreateVariableFromAction(string name, string description, string value, VariableType type, bool retainValue, bool caseSensitive, bool encrypt, bool evaluateValue)
     {
-      string error = null;
-      if (evaluateValue) value = Expand(value, out error);
-      if (Variables.ContainsKey(name) || error != null) return Failed;
-      Variables[name] = value;
-      return 0;
+      return Variables.ContainsKey(name) ? Failed : UpdateVariable(name, value, evaluateValue);
     }
 
     public int CreateArrayFromAction(string name, string description, int rows, int columns, int depth, VariableType type, bool retainValue, bool caseSensitive, bool encrypt)
