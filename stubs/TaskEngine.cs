@@ -221,7 +221,15 @@ namespace AutoMate
     public bool DecryptParameter(string encrypted, ref string value, string passphrase)
     {
       if (encrypted == null || !encrypted.StartsWith(EncryptedPrefix) || string.IsNullOrEmpty(passphrase)) return false;
-      value = Encoding.UTF8.GetString(Xor(Convert.FromBase64String(encrypted.Substring(EncryptedPrefix.Length)), passphrase));
+      try
+      {
+        value = Encoding.UTF8.GetString(Xor(Convert.FromBase64String(encrypted.Substring(EncryptedPrefix.Length)), passphrase));
+      }
+      catch (FormatException e)
+      {
+        // The host reports a failure as an HRESULT, which reaches the plug-in as a COMException.
+        throw new System.Runtime.InteropServices.COMException(e.Message, e.HResult);
+      }
       return true;
     }
 

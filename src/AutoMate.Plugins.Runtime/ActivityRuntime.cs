@@ -819,6 +819,7 @@ namespace AutoMate.Plugins.Runtime
 			catch (COMException c)
 			{
 				if(c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorDecryptedValueNotExpression1);
+				throw new DecryptionException();
 			}
 			catch (SEHException)
 			{
@@ -846,6 +847,7 @@ namespace AutoMate.Plugins.Runtime
 			catch (COMException c)
 			{
 				if (c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorDecryptedValueNotExpression1);
+				throw new DecryptionException();
 			}
 			catch (SEHException)
 			{

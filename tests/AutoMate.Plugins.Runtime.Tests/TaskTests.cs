@@ -88,12 +88,18 @@ namespace AutoMate.Plugins.Runtime.Tests
     }
 
     [Fact]
-    public void PlainTextIsNotEncryptedAndARefusedEncryptionIsAnError()
+    public void PlainTextIsNotEncryptedAndARefusedEncryptionOrADamagedValueIsAnError()
     {
       object[] read = null;
 
       Do((rt, args) => read = new object[] { rt.IsEncrypted("plain"), rt.Decrypt("plain") });
       Assert.Equal(new object[] { false, "plain" }, read);
+
+      Do((rt, args) => rt.Decrypt("ENC:damaged"));
+      Assert.Equal(new DecryptionException().Message, Engine.ErrorText);
+      Engine.ErrorText = null;
+      Do((rt, args) => rt.IsEncrypted("ENC:damaged"));
+      Assert.Equal(new DecryptionException().Message, Engine.ErrorText);
 
       Do((rt, args) => rt.Encrypt("text", ""));
       Assert.Equal(new EncryptionException().Message, Engine.ErrorText);
