@@ -40,10 +40,13 @@ namespace AutoMate.Plugins.Runtime
     /// <param name="value">The session to add</param>
     public void Add(string key, IDisposable value)
     {
-      if (mSessions.ContainsKey(key))
-        throw new SessionInUseException(key);
+      lock (this)
+      {
+        if (mSessions.ContainsKey(key))
+          throw new SessionInUseException(key);
 
-      mSessions.Add(key, value);
+        mSessions.Add(key, value);
+      }
     }
 
     /// <summary>
@@ -52,11 +55,11 @@ namespace AutoMate.Plugins.Runtime
     /// <param name="key">The name of the session to remove</param>
     public void Remove(string key)
     {
-      if (!mSessions.ContainsKey(key))
-        throw new SessionNotFoundException(key);
-
       lock (this)
       {
+        if (!mSessions.ContainsKey(key))
+          throw new SessionNotFoundException(key);
+
         IDisposable session = mSessions[key];
         if (session != null)
         {

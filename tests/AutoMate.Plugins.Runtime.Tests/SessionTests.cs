@@ -26,6 +26,21 @@ namespace AutoMate.Plugins.Runtime.Tests
     }
 
     [Fact]
+    public void SessionsAddedAndRemovedOnManyThreadsAreAllKept()
+    {
+      SessionList sessions = new SessionList();
+
+      System.Threading.Tasks.Parallel.For(0, 20000, i =>
+      {
+        sessions.Add("S" + i, null);
+        sessions.Add("T" + i, null);
+        sessions.Remove("T" + i);
+      });
+
+      Assert.Equal(20000, System.Linq.Enumerable.Count(sessions));
+    }
+
+    [Fact]
     public void ADuplicateOrUnknownSessionIsAnError()
     {
       Do((rt, args) => { rt.Action.Sessions.Add("S1", null); rt.Action.Sessions.Add("S1", null); });
