@@ -818,7 +818,7 @@ namespace AutoMate.Plugins.Runtime
 			}
 			catch (COMException c)
 			{
-				if(c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorDecryptedValueNotExpression1);
+				if(c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorPlainTextContainsBadExpression);
 				throw new DecryptionException();
 			}
 			catch (SEHException)
@@ -846,7 +846,7 @@ namespace AutoMate.Plugins.Runtime
 			}
 			catch (COMException c)
 			{
-				if (c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorDecryptedValueNotExpression1);
+				if (c.ErrorCode == unchecked((int)PlainTextContainsBadExpression)) throw new DecryptionException(R.ErrorPlainTextContainsBadExpression);
 				throw new DecryptionException();
 			}
 			catch (SEHException)

@@ -36,7 +36,7 @@ namespace AutoMate.Resources.Plugins
 
     public const string ErrorDecryption = "The value could not be decrypted.";
     public const string ErrorDecryptedValueNotExpression = "The decrypted value is not a valid expression.";
-    public const string ErrorDecryptedValueNotExpression1 = "The decrypted text holds an expression that is not valid.";
+    public const string ErrorPlainTextContainsBadExpression = "The decrypted text holds an expression that is not valid.";
     public const string ErrorEncryption = "The value could not be encrypted.";
 
     public const string ErrorSessionInUse = "The session '{0}' is already in use.";
