@@ -278,8 +278,7 @@ namespace AutoMate.Plugins.Runtime
           }
           return;
         }
-        IAM10ActionPluginCallback x = (IAM10ActionPluginCallback)value;
-        mCallback = x;
+        mCallback = (IAM10ActionPluginCallback)value;
       }
     }
     public object AutoMateVariableEngineIntf
@@ -298,8 +297,7 @@ namespace AutoMate.Plugins.Runtime
           }
           return;
         }
-        IAM10VariableEngine x = (IAM10VariableEngine)value;
-        _AutoMateVariableEngineIntf = x;
+        _AutoMateVariableEngineIntf = (IAM10VariableEngine)value;
       }
     }
     public IAM10VariableEngine AutoMateVariableEngine
