@@ -254,7 +254,6 @@ namespace AutoMate.Plugins.Runtime
 			if (string.IsNullOrEmpty(expression)) return true;
 			if (Runtime.Callback == null) throw new EvaluationException("Missing callback implementation"); 
 
-			string val = expression;
 			string errMsg = null;
 			bool evaluatedOK = Runtime.Callback.EvaluateIfExpression(expression, ref errMsg);
 			if (!string.IsNullOrEmpty(errMsg)) throw new EvaluationException(errMsg);
@@ -350,9 +349,7 @@ namespace AutoMate.Plugins.Runtime
 					values[x++, n] = o == null ? string.Empty : o.ToString();
 				n++;
 			}
-			int error;
-
-			switch(error = Runtime.Callback.CreateDataset(name, columns, values))
+			switch(Runtime.Callback.CreateDataset(name, columns, values))
 			{
 				case 0: break;
 				default: throw new DatasetPopulationException(name, R.ErrorDataSetUnknown);
