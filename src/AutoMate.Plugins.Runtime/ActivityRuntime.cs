@@ -850,7 +850,6 @@ namespace AutoMate.Plugins.Runtime
 			{
 				throw new DecryptionException(R.ErrorDecryptedValueNotExpression);
 			}
-			return false;
 		}
 
 		/// <summary>
