@@ -123,7 +123,7 @@ namespace AutoMate.Plugins.Runtime
 
     public IEnumerator<KeyValuePair<string, IDisposable>> GetEnumerator()
     {
-      return (IEnumerator<KeyValuePair<string, IDisposable>>)mSessions.GetEnumerator();
+      return mSessions.GetEnumerator();
     }
 
     #endregion
