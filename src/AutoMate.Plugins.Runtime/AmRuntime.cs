@@ -23,7 +23,7 @@ namespace AutoMate.Plugins.Runtime
     }
     private StepResult Execute(AmlParam p, ref int errorCode, ref string errorMessage)
     {
-      StepResult result = 0;
+      StepResult result = StepResult.False;
       try
       {
         ActivityInfo activity = Info.FindActivity(p);
